@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TextMeshDepthHack : MonoBehaviour
+{
+    void Awake()
+    {
+        gameObject.GetComponent<MeshRenderer>().sortingOrder = -9;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Constants : Singleton<Constants>
+{
+    void Start()
+    {
+        DontDestroyOnLoad(this);
+    }
+}

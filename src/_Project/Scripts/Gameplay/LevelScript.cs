@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class LevelScript : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+    }
+}
