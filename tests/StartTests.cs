@@ -48,6 +48,21 @@ public class StartTests : GameTest
     }
 
     [Fact]
+    public void HudFadesOutAtTheStartAndQuitsWhenEscIsHeld()
+    {
+        Assert.Equal("ToOut", Value(ToLevel(), "fade"));
+        GameObject text = Find<HUD>().transform.FindChild("HoldEscToQuit").gameObject;
+
+        Run("Esc *30");
+        Assert.True(text.activeSelf);
+        Assert.Equal(-9, text.GetComponent<MeshRenderer>().sortingOrder);
+        Run("", "Esc *30");
+        Assert.False(Engine.QuitRequested);
+        Run("Esc *70");
+        Assert.True(Engine.QuitRequested);
+    }
+
+    [Fact]
     public void TimePassesOnlyAfterTheRangesRandomisedInterval()
     {
         MinMaxRange range = new MinMaxRange(0.5f, 0.5f);
