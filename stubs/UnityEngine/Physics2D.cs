@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         None = 0,
         FreezePositionX = 1,
-        FreezePositionY = 2,
         FreezeRotation = 4
     }
 
@@ -87,16 +86,9 @@ namespace UnityEngine
             s_touching.Clear();
         }
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
         {
-            if (ignore)
-            {
-                s_ignoredLayers.Add((Math.Min(layer1, layer2), Math.Max(layer1, layer2)));
-            }
-            else
-            {
-                s_ignoredLayers.Remove((Math.Min(layer1, layer2), Math.Max(layer1, layer2)));
-            }
+            s_ignoredLayers.Add((Math.Min(layer1, layer2), Math.Max(layer1, layer2)));
         }
 
         private static bool Interact(Collider2D a, Collider2D b)
@@ -168,10 +160,6 @@ namespace UnityEngine
                 if ((body.constraints & RigidbodyConstraints2D.FreezePositionX) != 0)
                 {
                     body.velocity.x = 0;
-                }
-                if ((body.constraints & RigidbodyConstraints2D.FreezePositionY) != 0)
-                {
-                    body.velocity.y = 0;
                 }
                 Collider2D[] own = colliders.Where(c => !c.isTrigger && c.attachedRigidbody == body).ToArray();
                 var pairs = own.SelectMany(a => colliders.Where(b => !b.isTrigger && b.attachedRigidbody != body && Interact(a, b)), (a, b) => (a, b)).ToList();
