@@ -147,22 +147,18 @@ namespace UnityEngine
             return s_live.Where(go => go.activeInHierarchy).SelectMany(go => go.m_components).Where(c => c.m_awoken).ToList();
         }
 
+        // Start comes before a behaviour's first FixedUpdate or Update; objects made meanwhile wait a frame.
         private static void CallAll(string message)
         {
-            foreach (Behaviour behaviour in LiveComponents().OfType<Behaviour>().Where(b => b.enabled))
+            List<Behaviour> behaviours = LiveComponents().OfType<Behaviour>().Where(b => b.enabled).ToList();
+            foreach (MonoBehaviour mono in behaviours.OfType<MonoBehaviour>().Where(m => !m.m_started))
             {
-                if (behaviour is MonoBehaviour mono && !mono.m_started)
-                {
-                    mono.m_started = true;
-                    Send(mono, "Start");
-                }
+                mono.m_started = true;
+                Send(mono, "Start");
             }
-            foreach (Behaviour behaviour in LiveComponents().OfType<Behaviour>().Where(b => b.enabled))
+            foreach (Behaviour behaviour in behaviours.Where(b => !b.m_destroyed && b.enabled && b.gameObject.activeInHierarchy))
             {
-                if (!behaviour.m_destroyed && behaviour.gameObject.activeInHierarchy)
-                {
-                    Send(behaviour, message);
-                }
+                Send(behaviour, message);
             }
         }
 
