@@ -92,8 +92,8 @@ public class BodyTests : GameTest
     public void MultilimbSelectsTheBlockPressedBackTowardAndContractsOnlyALeaf()
     {
         ToLevel();
-        Run("*150", "Right *136", "*2", "Left *22", "*2", "Left *30", "*5", "Right *90", "*180");
-        Assert.StartsWith("Level2", Run("*20"));
+        FillTargets();
+        Assert.StartsWith("Level2", Run("Right *90", "*200"));
 
         Run("ExpandUp", "", "ExpandRight", "", "ExpandLeft", "");
         string status = Run("");
