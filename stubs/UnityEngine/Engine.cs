@@ -12,7 +12,7 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        private const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        private const BindingFlags MEMBERS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         private class Routine
         {
@@ -169,7 +169,7 @@ namespace UnityEngine
             {
                 for (Type t = type; t != null && method == null; t = t.BaseType)
                 {
-                    method = t.GetMethod(message, FIELDS);
+                    method = t.GetMethod(message, MEMBERS);
                 }
                 s_methods[(type, message)] = method;
             }
@@ -289,7 +289,7 @@ namespace UnityEngine
         {
             for (Type t = type; t != null && t != typeof(Object); t = t.BaseType)
             {
-                foreach (FieldInfo field in t.GetFields(FIELDS))
+                foreach (FieldInfo field in t.GetFields(MEMBERS))
                 {
                     if (field.IsPublic && !field.IsInitOnly || field.IsDefined(typeof(SerializeField)))
                     {
