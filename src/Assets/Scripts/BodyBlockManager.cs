@@ -260,7 +260,7 @@ public class BodyBlockManager : MonoBehaviour
                 }
                 if (!blocked && !disallowedCarrying)
                 {
-                    BodyBlock newBlock = Instantiate(m_blockPrefab, newPos, Quaternion.identity) as BodyBlock;
+                    BodyBlock newBlock = Instantiate(m_blockPrefab, newPos, Quaternion.identity);
                     newBlock.transform.SetParent(m_selectedBlock.transform);
                     m_selectedBlock.SetNextSibling(direction, newBlock);
                     newBlock.SetPrevSibling(DIRECTION_OPPOSITE[(int)direction], m_selectedBlock);
