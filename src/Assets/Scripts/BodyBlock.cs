@@ -56,13 +56,13 @@ public class BodyBlock : MonoBehaviour
     }
     public void StartCarrying(Carryable carryable)
     {
-        if (m_siblings[0] != null)
+        if (m_siblings[(int)eBlockDirection.Up] != null)
         {
-            if (m_siblings[0].IsCarrying())
+            if (m_siblings[(int)eBlockDirection.Up].IsCarrying())
             {
                 return;
             }
-            m_siblings[0].StartCarrying(carryable);
+            m_siblings[(int)eBlockDirection.Up].StartCarrying(carryable);
         }
         else
         {
@@ -149,10 +149,10 @@ public class BodyBlock : MonoBehaviour
     {
         if (m_carrying)
         {
-            int passDir = 1;
+            int passDir = (int)eBlockDirection.Down;
             if (m_siblings[passDir] != null)
             {
-                m_siblings[passDir].m_siblings[0] = null;
+                m_siblings[passDir].m_siblings[(int)eBlockDirection.Up] = null;
                 m_siblings[passDir].StartCarrying(m_carrying);
             }
             else
