@@ -289,10 +289,6 @@ public class BodyBlock : MonoBehaviour
                 bottomleft = true;
                 break;
         }
-        m_cornerBottomLeft.SetActive(bottomleft);
-        m_cornerBottomLeft.SetActive(bottomleft);
-        m_cornerBottomLeft.SetActive(bottomleft);
-        m_cornerBottomLeft.SetActive(bottomleft);
         m_cornerTopLeft.SetActive(topleft);
         m_cornerTopRight.SetActive(topright);
         m_cornerBottomLeft.SetActive(bottomleft);
